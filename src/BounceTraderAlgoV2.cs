@@ -25,7 +25,6 @@ namespace NinjaTrader.NinjaScript.Strategies
 	public class BounceTraderAlgoV2 : Strategy
 	{
 
-		private double currentPnl = 0;
 		private CCI CCIPeriod;
 		private EMA		fastEMA;
 		private EMA		slowEMA;
@@ -200,9 +199,9 @@ namespace NinjaTrader.NinjaScript.Strategies
 			
 			// get total profit from real time trades object
 			totalPnL = SystemPerformance.RealTimeTrades.TradesPerformance.Currency.CumProfit;
-			// cumPnL is never assigned in this class, so dailyPnL equals the whole realtime
-			// cumulative profit and is not reset at a new session. Historical trades are not in
-			// RealTimeTrades, so they add nothing here.
+			// cumPnL holds totalPnL as it stood at the session's first bar, so dailyPnL is this
+			// session's realtime profit. Historical trades are not in RealTimeTrades, so they add
+			// nothing here.
 			dailyPnL = totalPnL - cumPnL;
 			
 			if (SystemPrint && DailyPnlPrints)
@@ -240,7 +239,8 @@ namespace NinjaTrader.NinjaScript.Strategies
 		{
 			if (Bars.IsFirstBarOfSession)
 			{
-				currentPnl = 0;
+				cumPnL = totalPnL;
+				dailyPnL = 0;
 			}
 
 			// BarsBefore and the lookbacks [1], [2] and [4] below must point to existing bars.
@@ -594,10 +594,8 @@ namespace NinjaTrader.NinjaScript.Strategies
 							return;	// Lets wait until next bar for another entry signal
 					}
 					
-					// This mirrors the long 89B only in part. It checks High[2] against Open[2],
-					// not the direction of the bar two back.
 					if (Trade89B&& Close[1] > Open[1] 
-						&& High[2] > Open[2] 
+						&& Close[2] > Open[2] 
 						&& Close[0] < Open[0] 
 						&& High[0] > Open[0] 
 						&& High[0] > High [1] 
@@ -747,13 +745,15 @@ namespace NinjaTrader.NinjaScript.Strategies
 									{
 										if(Position.MarketPosition == MarketPosition.Long)
 										{
-											// ExitLong and ExitShort are managed-order methods,
-											// and the strategy sets IsUnmanaged to true.
-											ExitLong();
+											CancelOrder(targetOrder);
+											CancelOrder(stopOrder);
+											SubmitOrderUnmanaged(0, OrderAction.Sell, OrderType.Market, Position.Quantity, 0, 0, "", "Close All");
 										}
 										else if(Position.MarketPosition == MarketPosition.Short)
 										{
-											ExitShort();
+											CancelOrder(targetOrder);
+											CancelOrder(stopOrder);
+											SubmitOrderUnmanaged(0, OrderAction.BuyToCover, OrderType.Market, Position.Quantity, 0, 0, "", "Close All");
 										}
 								});
 				

@@ -96,7 +96,7 @@ namespace BounceTraderAlgo
 
 			// On the chart the history plays before the window shows, then a realtime bar a second.
 			Application application = new Application();
-			Chart chartWindow = new Chart { Title = strategy.Name };
+			Chart chartWindow = new Chart();
 			strategy.PlayHistory(bars, instrument, realtimeFrom, chartWindow.ChartControl);
 			DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
 			timer.Tick += (sender, e) =>

@@ -133,10 +133,7 @@ namespace NinjaTrader.Gui
 	{
 		public PropertyEditorAttribute(string editorKey)
 		{
-			EditorKey = editorKey;
 		}
-
-		public string EditorKey { get; private set; }
 	}
 
 	public class Plot

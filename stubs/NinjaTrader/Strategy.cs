@@ -310,7 +310,8 @@ namespace NinjaTrader.NinjaScript.Strategies
 			}
 		}
 
-		// A fill that closes or reduces the position records a trade.
+		// A fill that closes or reduces the position records a trade; one that opens or reverses it
+		// sets the entry. The strategy never adds to an open position.
 		private void UpdatePosition(Order order, double price)
 		{
 			int before = position.MarketPosition == MarketPosition.Short ? -position.Quantity : position.Quantity;
@@ -336,10 +337,6 @@ namespace NinjaTrader.NinjaScript.Strategies
 				position.AveragePrice = price;
 				position.EntryName = order.Name;
 				position.EntryTime = Time[0];
-			}
-			else if (Math.Abs(after) > Math.Abs(before))
-			{
-				position.AveragePrice = (position.AveragePrice * Math.Abs(before) + price * order.Quantity) / Math.Abs(after);
 			}
 			position.Quantity = Math.Abs(after);
 			position.MarketPosition = after > 0 ? MarketPosition.Long : after < 0 ? MarketPosition.Short : MarketPosition.Flat;

@@ -25,7 +25,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 	public class BounceTraderAlgoV2 : Strategy
 	{
 
-		private CCI CCIPeriod;
+		private CCI cciIndicator;
 		private EMA		fastEMA;
 		private EMA		slowEMA;
 		private EMA		cEMA89;
@@ -141,7 +141,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 				// EmaDistance is computed once here. The 600B checks recompute DFor600B*TickSize
 				// inline instead of reading it.
 				EmaDistance = DFor600B * TickSize;
-				CCIPeriod = CCI(Close, CCIPeriodUsed);
+				cciIndicator = CCI(Close, CCIPeriodUsed);
 				
 				// Plots
 				fastEMA.Plots[0].Brush = Brushes.Blue;
@@ -318,7 +318,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 					{
 						if(!(Open[1] < High[1] && Close[0] < High[1]))
 						{
-							// A new CCI is requested here instead of reusing the cached CCIPeriod
+							// A new CCI is requested here instead of reusing the cached cciIndicator
 							// field. Both use Close and CCIPeriodUsed, so they give the same
 							// value.
 							if (CCI(Close, CCIPeriodUsed)[0] > CCILongLevel)
